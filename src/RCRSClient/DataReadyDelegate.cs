@@ -1,0 +1,5 @@
+namespace RCRSClient
+{
+	// Raised by SaturnConnection when a complete message was queued.
+	public delegate void DataReadyDelegate();
+}
