@@ -29,7 +29,7 @@ namespace RCRSClient
         /// <summary>
         /// Both events are static, so they are shared by every SaturnConnection instance.
         /// </summary>
-        static ManualResetEvent sSendDone = new ManualResetEvent(false);
+        static ManualResetEvent sSendDone = new ManualResetEvent(true);
         static ManualResetEvent sDataReadyEvent = new ManualResetEvent(false);
 
         Socket mSocket;
@@ -350,10 +350,7 @@ namespace RCRSClient
                 //******************************
                 if (fileName.Length == 0)
                 {
-                    // Gets AppData folder path.
-                    Environment.SpecialFolder folderEnum = Environment.SpecialFolder.CommonApplicationData;
-                    fileName = System.Environment.GetFolderPath(folderEnum);
-                    fileName += "\\Northwind Schoolware\\com.pelrovex.wirelessserver.prefs";
+                    fileName = RCRSUtilities.GetServerPrefFilePath();
                 }
 
                 if (File.Exists(fileName))
@@ -730,6 +727,7 @@ namespace RCRSClient
                 {
                     // The message is queued first, then something is sent only if the previous
                     // send signalled completion within 100 ms.
+                    string sendMessage = null;
                     lock (mSendMessages.SyncRoot)
                     {
                         try
@@ -743,13 +741,7 @@ namespace RCRSClient
                             {
                                 // The oldest queued message is sent, which keeps first-in
                                 // first-out order when earlier messages are still waiting.
-                                string sendMessage = (string)(this.mSendMessages.Dequeue());
-
-                                if (!string.IsNullOrEmpty(sendMessage))
-                                {
-                                    SocketError sendSocketError;
-                                    SendData(sendMessage, out sendSocketError);
-                                }
+                                sendMessage = (string)(this.mSendMessages.Dequeue());
                             }
                             else
                             {
@@ -765,6 +757,14 @@ namespace RCRSClient
                             ClientLogging.Instance.Log("Error queing or sending data");
                             retVal = false;
                         }
+                    }
+
+                    // Sent outside the lock: DataSendCallback takes it to send the next queued
+                    // message before it signals this send done.
+                    if (!string.IsNullOrEmpty(sendMessage))
+                    {
+                        SocketError sendSocketError;
+                        retVal = SendData(sendMessage, out sendSocketError);
                     }
                 }
             }
