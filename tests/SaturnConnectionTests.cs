@@ -1,5 +1,9 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using NUnit.Framework;
 using RCRSClient;
 
@@ -131,6 +135,55 @@ namespace WirelessClient.Tests
             Assert.IsFalse(connection.ConnectPlain());
             Assert.IsFalse(connection.Connected());
             Assert.IsNotEmpty(connection.GetLastErrorMessage());
+        }
+    }
+
+    // SaturnConnection against a server written here, on localhost:50000, that sends a message
+    // in two writes.
+    public class SaturnConnectionReadTests
+    {
+        [TestCase(false)]
+        public void ACharacterSplitAcrossTwoReads_IsQueuedWhole(bool inAsServiceHandler)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 50000);
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            listener.Start();
+            SaturnConnection connection = new SaturnConnection();
+            try
+            {
+                Task<bool> connect = Task.Run(() => inAsServiceHandler ? connection.ConnectServicePort("app-1", "Attendance", "7001") : connection.ConnectPlain());
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    NetworkStream stream = client.GetStream();
+                    if (inAsServiceHandler)
+                    {
+                        stream.Read(new byte[4096], 0, 4096);
+                        byte[] accepted = Message("<data><status code=\"200\"/></data>");
+                        stream.Write(accepted, 0, accepted.Length);
+                    }
+                    Assert.IsTrue(connect.Result, connection.GetLastErrorMessage());
+                    // Starts receiving; a service handler's connection already receives.
+                    connection.CallGetAccessPoints(false, 0);
+
+                    byte[] message = Message("é");
+                    stream.Write(message, 0, message.Length - 1);
+                    Thread.Sleep(200);
+                    stream.Write(message, message.Length - 1, 1);
+
+                    Assert.IsTrue(connection.GetDataReadyEventReference().WaitOne(3000));
+                    Assert.AreEqual("é", connection.GetMessage().mBody);
+                }
+            }
+            finally
+            {
+                connection.Disconnect();
+                listener.Stop();
+            }
+        }
+
+        private static byte[] Message(string inBody)
+        {
+            return Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + Encoding.UTF8.GetByteCount(inBody) + "\r\n\r\n" + inBody);
         }
     }
 

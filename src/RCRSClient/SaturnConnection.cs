@@ -673,7 +673,10 @@ namespace RCRSClient
 				{
 					// Collect response
 					string responseText;
-					responseText = Encoding.UTF8.GetString(aSocketState.mBuffer, 0, numBytesRead);
+					// The connection's decoder keeps the bytes of a character that a read splits
+					// until the next read completes it.
+					char[] responseChars = new char[aSocketState.mDecoder.GetCharCount(aSocketState.mBuffer, 0, numBytesRead)];
+					responseText = new string(responseChars, 0, aSocketState.mDecoder.GetChars(aSocketState.mBuffer, 0, numBytesRead, responseChars, 0));
 					
 					// Listeners are told only when a complete message was queued.
 					// DataReadyNotifier runs on the receive callback's thread.
@@ -689,7 +692,7 @@ namespace RCRSClient
 					// Loop Recall Receiver
                     SocketError aSocketError = SocketError.SocketError;
                     // Re-arms the receive with the same state object, so the buffer is reused. Its
-                    // text was already copied out by GetString above.
+                    // text was already copied out by GetChars above.
                     aSocket.BeginReceive(aSocketState.mBuffer, 0, aSocketState.mBufferSize, SocketFlags.None, out aSocketError, new AsyncCallback(DataReceiveCallback), aSocketState);
 				}
 			}
@@ -968,6 +971,7 @@ namespace RCRSClient
         public int mBufferSize;
         public byte[] mBuffer;
         public SaturnConnection mConnectionRef;
+        public Decoder mDecoder = Encoding.UTF8.GetDecoder();
 
         public SocketStateObject(System.Net.Sockets.Socket inSocketRef, int inBufferSize, SaturnConnection inConnectionRef)
         {
