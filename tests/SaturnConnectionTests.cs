@@ -143,6 +143,7 @@ namespace WirelessClient.Tests
     public class SaturnConnectionReadTests
     {
         [TestCase(false)]
+        [TestCase(true)]
         public void ACharacterSplitAcrossTwoReads_IsQueuedWhole(bool inAsServiceHandler)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 50000);

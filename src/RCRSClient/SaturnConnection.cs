@@ -33,6 +33,7 @@ namespace RCRSClient
         static ManualResetEvent sDataReadyEvent = new ManualResetEvent(false);
 
         Socket mSocket;
+        Socket mReceivingSocket;
 		
 		//--------------------
 		// Connection State
@@ -623,13 +624,19 @@ namespace RCRSClient
 		{
 			try
 			{
+                // One receive chain a socket: a second would take its reads out of order.
+                if (mReceivingSocket == this.mSocket)
+                {
+                    return;
+                }
 
-                // Each call allocates a new buffer of kDefaultReadBufferSize (32000 bytes) for its
-                // receive chain. Errors starting it are swallowed.
+                // Each chain allocates a new buffer of kDefaultReadBufferSize (32000 bytes). Errors
+                // starting it are swallowed.
                 SocketStateObject aSocketState = new SocketStateObject(this.mSocket, kDefaultReadBufferSize, this);
                 SocketError aSocketError = SocketError.SocketError;
 				// Call to begin listing on socket
                 this.mSocket.BeginReceive(aSocketState.mBuffer, 0, kDefaultReadBufferSize, SocketFlags.None, out aSocketError, new AsyncCallback(DataReceiveCallback), aSocketState);
+                mReceivingSocket = this.mSocket;
 
 			}
 			catch
