@@ -15,7 +15,7 @@ namespace Amyuni
         /// </summary>
         private AmyuniPrinting()
         {
-            if (Check64or32bitRuntime.Is64BitOperatingSystem())
+            if (Check64or32bitRuntime.Is64BitProcess())
             {
                 amyuniDll = new AmyuniPrintingDLL64bit();
             }

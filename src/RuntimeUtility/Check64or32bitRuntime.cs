@@ -4,9 +4,10 @@ namespace RuntimeUtility
 {
     public static class Check64or32bitRuntime
     {
-        public static bool Is64BitOperatingSystem()
+        // A process loads only native libraries of its own bitness, whatever the operating system's.
+        public static bool Is64BitProcess()
         {
-            return Environment.Is64BitOperatingSystem;
+            return Environment.Is64BitProcess;
         }
     }
 }
