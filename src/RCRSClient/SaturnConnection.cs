@@ -452,7 +452,7 @@ namespace RCRSClient
             try
             {
                 Socket aSocket = null;
-                saturnConnection = inResult as SaturnConnection;
+                saturnConnection = inResult.AsyncState as SaturnConnection;
                 if (saturnConnection != null)
                 {
                     aSocket = saturnConnection.mSocket;
@@ -469,6 +469,8 @@ namespace RCRSClient
                 {
                     saturnConnection.mLastError = ex.Message;
                 }
+                // A failed connect ends the wait too.
+                sConnectDone.Set();
             }
         }
 
