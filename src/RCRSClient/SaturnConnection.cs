@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Net;
 using System.Net.Sockets;
+using System.Security;
 using System.IO;
 using System.Xml;
 
@@ -511,8 +512,8 @@ namespace RCRSClient
             {
                 // Service App Example:
                 string csFormatData = "<data>\n" +
-                    "<connect_handler service=\"" + inHandlerPort + "\">\n" +
-                    "<application id=\"" + inAppId + "\" name=\"" + inAppName + "\" />\n" +
+                    "<connect_handler service=\"" + SecurityElement.Escape(inHandlerPort) + "\">\n" +
+                    "<application id=\"" + SecurityElement.Escape(inAppId) + "\" name=\"" + SecurityElement.Escape(inAppName) + "\" />\n" +
                     "</connect_handler>\n" +
                     "</data>";
 
