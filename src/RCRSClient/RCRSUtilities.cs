@@ -132,7 +132,7 @@ namespace RCRSClient
 			FileInfo file = new System.IO.FileInfo(GetServerFilenameWithPath());
 			if (file.Exists)
 			{
-				Process.Start(file.FullName);
+				Process.Start(file.FullName)?.Dispose();
 				success = true;
 			}
 			else
