@@ -945,11 +945,16 @@ namespace RCRSClient
 			// Close the socket
 			try
 			{
-				if (mSocket != null && mSocket.Connected)
+				if (mSocket != null)
 				{
-					mSocket.Blocking = true;
-					mSocket.Shutdown(SocketShutdown.Both);
-					mSocket.Disconnect(false);
+					if (mSocket.Connected)
+					{
+						mSocket.Blocking = true;
+						mSocket.Shutdown(SocketShutdown.Both);
+						mSocket.Disconnect(false);
+					}
+					// A socket whose connect failed or dropped is closed too, before a new one
+					// takes its place.
 					mSocket.Close();
 				}
 			}
