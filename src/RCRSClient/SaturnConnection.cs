@@ -8,8 +8,6 @@ using System.Security;
 using System.IO;
 using System.Xml;
 
-using Microsoft.VisualBasic;
-
 namespace RCRSClient
 {
 	public class SaturnConnection
