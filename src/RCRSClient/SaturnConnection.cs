@@ -839,8 +839,6 @@ namespace RCRSClient
             // Convert data to bytes
             Encoding byteEncoding = System.Text.Encoding.UTF8;
 
-            int iLength = byteEncoding.GetByteCount(inData);
-
             Byte[] bytByteDataNew = byteEncoding.GetBytes(inData);
 
             // Send data
@@ -897,12 +895,10 @@ namespace RCRSClient
                 // empty.
                 if (numBytesSent > 0)
                 {
-                    string message = (string)saturnConnection.DequeueSendMessage();
+                    string message = saturnConnection.DequeueSendMessage();
                     if (!String.IsNullOrEmpty(message))
                     {
                         Encoding byteEncoding = System.Text.Encoding.UTF8;
-
-                        int iLength = byteEncoding.GetByteCount(message);
 
                         Byte[] bytByteDataNew = byteEncoding.GetBytes(message);
 
