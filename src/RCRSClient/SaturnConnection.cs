@@ -52,7 +52,7 @@ namespace RCRSClient
 		//--------------------
 		// Message Variables
 		//--------------------
-		private static int mMessageInsertSequence;		
+		private static int sMessageInsertSequence;		
 		public string mLastError;
 		public string mPartialMessage;
 		private string mAppId;
@@ -72,7 +72,7 @@ namespace RCRSClient
 			mMessages = new Queue();
 			mSendMessages = new Queue();
 			// The sequence counter is static, so this resets numbering for every instance.
-			mMessageInsertSequence = 0;
+			sMessageInsertSequence = 0;
 			mPartialMessage = "";
 		}
 		
@@ -170,7 +170,7 @@ namespace RCRSClient
 			{
 				return false;
 			}
-			bool retErr = false;
+			bool messageQueued = false;
 			// This lock also guards mPartialMessage and the sequence counter, because the receive
 			// callback runs on a pool thread.
 			lock (mMessages.SyncRoot)
@@ -211,10 +211,10 @@ namespace RCRSClient
 									// The counter is static, so numbering is shared by every
 									// instance. For example, the third message queued since the
 									// last constructor call gets 3.
-									mMessageInsertSequence++;
-									aMessage.mInsertSequence = mMessageInsertSequence;
+									sMessageInsertSequence++;
+									aMessage.mInsertSequence = sMessageInsertSequence;
 									mMessages.Enqueue(aMessage);
-									retErr = true;
+									messageQueued = true;
 									nextMessage = message_remains;
 								}
 								else
@@ -253,7 +253,7 @@ namespace RCRSClient
 				
 				// The event is set, and true returned, only when at least one complete message was
 				// queued. A read that only extends a fragment leaves listeners unsignalled.
-				if (retErr)
+				if (messageQueued)
 				{
 					// Signal a message arrived
 					sDataReadyEvent.Set();
@@ -285,18 +285,17 @@ namespace RCRSClient
 
 		private bool Connect(string inAppId, string inAppName, string inHandlerPort)
 		{
-			// In this method connectError is true on success.
-			bool connectError = false;
+			bool connected = false;
 
             // Try same as localhost first:
-            connectError = ConnectDefault();
+            connected = ConnectDefault();
 
             // Try with the service port number looked up from the preferences file:
-            if (!connectError)
+            if (!connected)
             {
                 // The lookup runs only when localhost port 50000 did not accept. An empty path
                 // selects the prefs file under CommonApplicationData.
-                connectError = ConnectWithHostLookup("");
+                connected = ConnectWithHostLookup("");
             }
 
             // Complete "plain" connection:
@@ -308,21 +307,21 @@ namespace RCRSClient
                 bConnectPlain = true;
             }
 
-            if (connectError && !bConnectPlain)
+            if (connected && !bConnectPlain)
             {
                 // Speak to the wireless server that we are a service application:
-                connectError = ConnectServiceHandler(inAppId, inAppName, inHandlerPort);
+                connected = ConnectServiceHandler(inAppId, inAppName, inHandlerPort);
             }
 
 			// State and identifiers are recorded only after every step succeeded.
-			if (connectError)
+			if (connected)
 			{
 				mState = ConnectedStates.Servicing;
 				mAppId = inAppId;
 				mAppName = inAppName;
 				mHandlerPort = inHandlerPort;
 			}
-            return connectError;
+            return connected;
 		}
 
         #region Public Localhost Client
