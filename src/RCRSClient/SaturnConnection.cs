@@ -634,7 +634,7 @@ namespace RCRSClient
                 // starting it are swallowed.
                 SocketStateObject aSocketState = new SocketStateObject(this.mSocket, kDefaultReadBufferSize, this);
                 SocketError aSocketError = SocketError.SocketError;
-				// Call to begin listing on socket
+				// Call to begin listening on socket
                 this.mSocket.BeginReceive(aSocketState.mBuffer, 0, kDefaultReadBufferSize, SocketFlags.None, out aSocketError, new AsyncCallback(DataReceiveCallback), aSocketState);
                 mReceivingSocket = this.mSocket;
 
@@ -644,7 +644,7 @@ namespace RCRSClient
 			}
 		}
 		
-		// Socket receive callback.  Called when on the reveive thread; async
+		// Socket receive callback.  Called on the receive thread; async
 		private static void DataReceiveCallback(IAsyncResult inResult)
 		{
 			Socket aSocket = null;
