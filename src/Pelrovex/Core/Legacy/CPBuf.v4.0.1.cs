@@ -56,10 +56,10 @@ namespace  Pelrovex.Core.Legacy
 			{
 				for(int cnt = 0; cnt < inString.Length; ++cnt)
 				{
-					char c = (char) inString[cnt];
+					char c = inString[cnt];
 
 					if ((c & 0x80) == 0) 
-						encodedChars[cnt] = (char) ((c ^(char)((inKey++ & 255) | 0x80)) & 255);
+						encodedChars[cnt] = (char) ((c ^ ((inKey++ & 255) | 0x80)) & 255);
 					else 
 						encodedChars[cnt] = (char) (c & 127);
 				}
@@ -85,10 +85,10 @@ namespace  Pelrovex.Core.Legacy
 			{
 				for (int i = 0; i < inString.Length; i++)
 				{
-					char c = (char) inString[i];
+					char c = inString[i];
 
 					if ((c & 0x80) == 0)
-						bytes[i] = (byte) ((c ^ (char) (((inKey++ & 255) | 0x80))) & 255);
+						bytes[i] = (byte) ((c ^ ((inKey++ & 255) | 0x80)) & 255);
 					else
 						bytes[i] = (byte) (c & 127);
 				}
@@ -142,7 +142,7 @@ namespace  Pelrovex.Core.Legacy
 			{
 				for (int cnt = 0; cnt < inSourceString.Length; ++cnt)
 				{
-					var c = (char)inSourceString[cnt];
+					var c = inSourceString[cnt];
 
 					decodedChars[cnt] =
 						(char)((c & 0x80) == 0 ? c | 0x80 : c ^ (byte)((inKey++ & 255) | 0x80));
@@ -167,15 +167,15 @@ namespace  Pelrovex.Core.Legacy
 			byte b;
 			int cnt = 0;
 
-			c = d = (int) (255 & (int) inSourceString[cnt]);
+			c = d = 255 & inSourceString[cnt];
 			b = 1;
 			while (cnt < inSourceString.Length)
 			{
-				encodedBytes[cnt] = (byte) m_ctbl[c];
+				encodedBytes[cnt] = m_ctbl[c];
 				if (++cnt < inSourceString.Length)
 				{
 					e = d;
-					d = 255 & (int) inSourceString[cnt];
+					d = 255 & inSourceString[cnt];
 					c = d ^ m_ctbl[e ^ b];
 				}
 				++b;
@@ -196,12 +196,12 @@ namespace  Pelrovex.Core.Legacy
 			byte b;
 			int cnt = 0;
 
-			c = d = (int)inSourceBytes[cnt];
+			c = d = inSourceBytes[cnt];
 			b = 1;
 
 			while(cnt < inSourceBytes.Length)
 			{
-				encodedBytes[cnt] = (byte) m_ctbl[c];
+				encodedBytes[cnt] = m_ctbl[c];
 				if (++cnt < inSourceBytes.Length)
 				{
 					e = d;
@@ -230,7 +230,7 @@ namespace  Pelrovex.Core.Legacy
 			c = 1;
 			while (cnt < inSourceBytes.Length)
 			{
-				decodedBytes[cnt] = (byte) b;
+				decodedBytes[cnt] = b;
 				if (++cnt < inSourceBytes.Length)
 				{
 					b = (byte)(m_ctbl[inSourceBytes[cnt]] ^ m_ctbl[b ^ c]);
@@ -252,14 +252,14 @@ namespace  Pelrovex.Core.Legacy
 			byte b, c;
 
 			int cnt = 0;
-			b = m_ctbl[(int) inSourceBytes[cnt]];
+			b = m_ctbl[inSourceBytes[cnt]];
 			c = 1;
 			while (cnt < inSourceBytes.Length)
 			{
 				decodedChars[cnt] = (char)b;
 				if (++cnt < inSourceBytes.Length)
 				{
-					b = (byte)(m_ctbl[(int)inSourceBytes[cnt]] ^ m_ctbl[b ^ c]);
+					b = (byte)(m_ctbl[inSourceBytes[cnt]] ^ m_ctbl[b ^ c]);
 				}
 				++c;
 			}
@@ -281,7 +281,7 @@ namespace  Pelrovex.Core.Legacy
 			char[] buffer = in_Data.ToCharArray();
 			for (int i = 0; i < buffer.Length; i++)
 			{
-				var thisChar = (char)buffer[i];
+				var thisChar = buffer[i];
 
 				if ((thisChar & 0x80) > 0)
 				{
@@ -449,7 +449,7 @@ namespace  Pelrovex.Core.Legacy
 
 			for(int cnt = 0; cnt < inData.Length; ++cnt)
 			{
-				byte thisDataByte = (byte) inData[cnt];
+				byte thisDataByte = inData[cnt];
 
 				if ((thisDataByte & 0x80) > 0) 
 					encodedBytes[cnt] = (byte) ~m_ktbl[thisDataByte & 127]; /* bitwise NOT of selected byte */
@@ -515,12 +515,12 @@ namespace  Pelrovex.Core.Legacy
 
 			for(int cnt = 0; cnt < inSourceBytes.Length; ++cnt)
 			{
-				byte thisSourceByte = (byte) inSourceBytes[cnt];
+				byte thisSourceByte = inSourceBytes[cnt];
 
 				if ((thisSourceByte & 0x80) > 0)
-					thisSourceByte ^= (byte)m_ktbl[seedKey];
+					thisSourceByte ^= m_ktbl[seedKey];
 				else
-					thisSourceByte = (byte)m_ktbl[thisSourceByte ^ 127]; /* bitwise NOT of selected byte */
+					thisSourceByte = m_ktbl[thisSourceByte ^ 127]; /* bitwise NOT of selected byte */
 
 				seedKey = ((++inKey + thisSourceByte) & 127);
 				decodedBytes[cnt] = thisSourceByte;
@@ -570,13 +570,13 @@ namespace  Pelrovex.Core.Legacy
 			{
 				thisByte = (char)(inputCharData[cnt] >> 4);
 
-				thisByte = (char)m_hstr[thisByte];
+				thisByte = m_hstr[thisByte];
 
 				hexStrChars[hexStrCharsCnt] = thisByte;
 				++hexStrCharsCnt;
 
 				thisByte = (char)(inputCharData[cnt] & 0x0f);
-				thisByte = (char)m_hstr[thisByte];
+				thisByte = m_hstr[thisByte];
 
 				hexStrChars[hexStrCharsCnt] = thisByte;
 				++hexStrCharsCnt;
@@ -639,7 +639,7 @@ namespace  Pelrovex.Core.Legacy
 				thisByte = (byte)(cpHexNibbler(inString[i]) << 4);
 				++i;
 				thisByte |= (byte)cpHexNibbler(inString[i]);
-				outData[index] = (byte)thisByte;
+				outData[index] = thisByte;
 				++i;
 				++index;
 			}
@@ -736,7 +736,7 @@ namespace  Pelrovex.Core.Legacy
 
 			foreach (char c in buffer)
 			{
-				sum += (ushort)c;
+				sum += c;
 			}
 
 			return sum;
