@@ -276,7 +276,7 @@ namespace  Pelrovex.Core.Legacy
 		/// </returns>
 		public static System.String cpEncodeCStr(System.String in_Data, int in_Key)
 		{
-			int in_Number = in_Key & 127;
+			int seedKey = in_Key & 127;
 
 			char[] buffer = in_Data.ToCharArray();
 			for (int i = 0; i < buffer.Length; i++)
@@ -289,10 +289,10 @@ namespace  Pelrovex.Core.Legacy
 				}
 				else
 				{
-					buffer[i] = (char)(thisChar ^ m_ktbl[in_Number]);
+					buffer[i] = (char)(thisChar ^ m_ktbl[seedKey]);
 				}
 
-				in_Number = (++in_Key + thisChar) & 127;
+				seedKey = (++in_Key + thisChar) & 127;
 			}
 
 			return new string(buffer);
@@ -308,7 +308,7 @@ namespace  Pelrovex.Core.Legacy
 		/// </returns>
 		public static byte[] cpEncodeCStrAsBytes(System.String inString, int in_Key)
 		{
-			int in_Number = in_Key & 127;
+			int seedKey = in_Key & 127;
 			System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
 			byte[] sourceBytes = encoding.GetBytes(inString);
 
@@ -324,10 +324,10 @@ namespace  Pelrovex.Core.Legacy
 				}
 				else
 				{
-					bytes[i] = (byte)(thisByte ^ m_ktbl[in_Number]);
+					bytes[i] = (byte)(thisByte ^ m_ktbl[seedKey]);
 				}
 
-				in_Number = ((++in_Key + thisByte) & 127);
+				seedKey = ((++in_Key + thisByte) & 127);
 			}
 
 			return bytes;
@@ -343,7 +343,7 @@ namespace  Pelrovex.Core.Legacy
 		/// </returns>
 		public static System.String cpDecodeCStr(byte[] inSourceBytes, int in_Key)
 		{
-			int in_Number = in_Key & 127;
+			int seedKey = in_Key & 127;
 			char[] buffer = new char[inSourceBytes.Length];
 
 			for (int i = 0; i < inSourceBytes.Length; i++)
@@ -352,13 +352,13 @@ namespace  Pelrovex.Core.Legacy
 
 				if ((currentByte & 0x80) > 0)
 				{
-					currentByte ^= m_ktbl[in_Number];
+					currentByte ^= m_ktbl[seedKey];
 				}
 				else
 				{
 					currentByte = m_ktbl[currentByte ^ 127]; /* bitwise NOT of selected byte */
 				}
-				in_Number = ((++in_Key + currentByte) & 127);
+				seedKey = ((++in_Key + currentByte) & 127);
 				buffer[i] = (char)currentByte;
 			}
 
@@ -376,7 +376,7 @@ namespace  Pelrovex.Core.Legacy
 		/// </returns>
 		public static System.String cpDecodeCStr(System.String in_Data, int in_Key)
 		{
-			int in_Number = in_Key & 127;
+			int seedKey = in_Key & 127;
 
 			char[] buffer = in_Data.ToCharArray();
 
@@ -384,14 +384,14 @@ namespace  Pelrovex.Core.Legacy
 			{
 				if ((buffer[i] & 0x80) > 0)
 				{
-					buffer[i] = (char)(buffer[i] ^ m_ktbl[in_Number]);
+					buffer[i] = (char)(buffer[i] ^ m_ktbl[seedKey]);
 				}
 				else
 				{
 					buffer[i] = (char)m_ktbl[buffer[i] ^ 127]; /* bitwise NOT of selected char */
 				}
 
-				in_Number = ((++in_Key + buffer[i]) & 127);
+				seedKey = ((++in_Key + buffer[i]) & 127);
 			}
 
 			return new string(buffer);
