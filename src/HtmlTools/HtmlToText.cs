@@ -97,15 +97,13 @@ if (lRet.StartsWith("<body class=\"hostedlogin\""))
 				{
 					ii--;
 					Match matchTag = matchCol[ii];
-					string subst = "";
 					tag = matchTag.Groups[0].Value;
 					lowerTag = tag.ToLower();
 					if (lowerTag.StartsWith("<li"))
 					{
-						string addBullet = "·" + " ";
 						// Replace swaps every identical copy of this tag text at once, not just
 						// this match.
-						lRet = lRet.Replace(tag, addBullet);
+						lRet = lRet.Replace(tag, "· ");
 						foundTags = true;
 						break;
 					}
@@ -136,7 +134,6 @@ if (lRet.StartsWith("<body class=\"hostedlogin\""))
 					if (start + lowerTag.Length < lRet.Length)
 					{
 						lRet = lRet.Substring(0, start) 
-							+ subst
 							+ lRet.Substring(start + lowerTag.Length);
 					}
 				}
@@ -191,7 +188,6 @@ if (lRet.StartsWith("<body class=\"hostedlogin\""))
 		
 		MatchCollection matchCol = mHTMLMarkupRegex.Matches(inHTML);
 
-		int ct = matchCol.Count;
 		string tag;
 		foreach(Match matchTag in matchCol)
 		{
