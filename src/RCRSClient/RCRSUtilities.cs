@@ -123,8 +123,6 @@ namespace RCRSClient
 		{
 			bool success = false;
 
-			String fileName = GetServerFilenameWithPath();
-
 			DirectoryInfo folder = new System.IO.DirectoryInfo(GetServerFolderPath());
 			if (!folder.Exists)
 				return success;
