@@ -39,13 +39,13 @@ namespace RPGateway
         public void Log(string inMACAddress, string inRequestId, string inType, string inMessage)
         {
             string subfolder = GetSubfolder(inMACAddress);
-            string folderName = subfolder + "\\" + inRequestId + "-" + inType + ".log";
-            if (!IsWithinFolder(subfolder, folderName))
+            string fileName = subfolder + "\\" + inRequestId + "-" + inType + ".log";
+            if (!IsWithinFolder(subfolder, fileName))
             {
                 throw new ArgumentException("Invalid Path");
             }
             // CreateText overwrites an earlier file with the same request id and type.
-            using (StreamWriter sw = File.CreateText(folderName))
+            using (StreamWriter sw = File.CreateText(fileName))
             {
                 sw.Write(inMessage);
             }
